@@ -204,9 +204,9 @@ namespace CalveNex.Tools.Transport.FTP
     }
 
     /// <summary>
-    /// True only when every TransferFilenames entry occurs as a substring of some listed name; an
-    /// empty listing gives false, even when TransferFilenames is empty. Matching is case-sensitive
-    /// and uses the whole entry.
+    /// True only when the file name part of every TransferFilenames entry occurs as a substring of
+    /// some listed name; an empty listing gives false, even when TransferFilenames is empty.
+    /// Matching is case-sensitive.
     /// </summary>
     public Boolean ValidateTransfer()
     {
@@ -226,7 +226,7 @@ namespace CalveNex.Tools.Transport.FTP
           {
             foreach (String fileToMatch in fileList)
             {
-              if (fileToMatch.Contains(fileToTransfer))
+              if (fileToMatch.Contains(Path.GetFileName(fileToTransfer)))
               {
                 match++;
                 // Each transfer entry is counted at most once, so match never exceeds the entry

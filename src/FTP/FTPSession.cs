@@ -19,8 +19,7 @@ namespace CalveNex.Tools.Transport.FTP
     /// </summary>
     private String mFTPServerPath = String.Empty;
     /// <summary>
-    /// Entries are local paths; only their file name part is used on the server, except in
-    /// ValidateTransfer, which matches the whole entry.
+    /// Entries are local paths; only their file name part is used on the server.
     /// </summary>
     private List<String> mFTPTransferFilenames = new List<string>();
     /// <summary>
