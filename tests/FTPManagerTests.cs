@@ -75,6 +75,7 @@ namespace CalveNex.Tools.Transport.Tests
     public void SendWithoutOverwriteSkipsFilesAlreadyThere()
     {
       File.WriteAllText(Path.Combine(this.mRemote, "a.txt"), "old");
+      File.WriteAllText(Path.Combine(this.mRemote, "abc.txt"), "other");
       FTPManager manager = this.Manager(this.WriteLocal("a.txt", "new"), this.WriteLocal("c.txt", "gamma"));
       ((FTPSession)manager.Session).OverwiteTarget = false;
 
@@ -131,6 +132,7 @@ namespace CalveNex.Tools.Transport.Tests
     public void ValidateTransferMatchesTheFileNamePartOfEachEntry()
     {
       Directory.CreateDirectory(Path.Combine(this.mLocal, "sub"));
+      File.WriteAllText(Path.Combine(this.mRemote, "old-b.txt"), "beta");
       FTPManager manager = this.Manager(this.WriteLocal("sub/a.txt", "alpha"), this.WriteLocal("b.txt", "beta"));
       manager.Send();
 

@@ -204,9 +204,9 @@ namespace CalveNex.Tools.Transport.FTP
     }
 
     /// <summary>
-    /// True only when the file name part of every TransferFilenames entry occurs as a substring of
-    /// some listed name; an empty listing gives false, even when TransferFilenames is empty.
-    /// Matching is case-sensitive.
+    /// True only when the file name part of every TransferFilenames entry equals some listed name;
+    /// an empty listing gives false, even when TransferFilenames is empty. Matching is
+    /// case-sensitive.
     /// </summary>
     public Boolean ValidateTransfer()
     {
@@ -226,7 +226,7 @@ namespace CalveNex.Tools.Transport.FTP
           {
             foreach (String fileToMatch in fileList)
             {
-              if (fileToMatch.Contains(Path.GetFileName(fileToTransfer)))
+              if (fileToMatch.Equals(Path.GetFileName(fileToTransfer)))
               {
                 match++;
                 // Each transfer entry is counted at most once, so match never exceeds the entry
@@ -277,16 +277,15 @@ namespace CalveNex.Tools.Transport.FTP
 
           if (!session.OverwiteTarget)
           {
-            // The remote detail list is fetched again for every file while overwriting is off.
-            String[] targetServerFileList = this.GetFilesDetailList();
+            // The remote name list is fetched again for every file while overwriting is off.
+            String[] targetServerFileList = this.GetFileList();
 
             if (targetServerFileList != null)
             {
               foreach (String targetFilename in targetServerFileList)
               {
-                // Case-insensitive substring match against whole LIST lines, so "a.txt" also
-                // matches "data.txt" and skips that upload.
-                if (targetFilename.ToLower().Contains(Path.GetFileName(fileToTransfer).ToLower()))
+                // Case-insensitive match of whole names, so "A.TXT" on the server skips "a.txt".
+                if (targetFilename.ToLower().Equals(Path.GetFileName(fileToTransfer).ToLower()))
                 {
                   upload = false;
                   break;

@@ -44,35 +44,38 @@ namespace CalveNex.Tools.Transport.SMTP
 
       if (session != null)
       {
-        MailMessage message = new MailMessage(session.From, session.To, session.Subject, session.Body);
-
-        if (session.Attachments != null && session.Attachments.Count > 0)
+        using (MailMessage message = new MailMessage(session.From, session.To, session.Subject, session.Body))
         {
-          foreach (Attachment attachment in session.Attachments)
+          if (session.Attachments != null && session.Attachments.Count > 0)
           {
-            // attachments are added to the attachments of the MailMessage object
-            message.Attachments.Add(attachment);
+            foreach (Attachment attachment in session.Attachments)
+            {
+              // attachments are added to the attachments of the MailMessage object, which disposes
+              // them
+              message.Attachments.Add(attachment);
+            }
+          }
+
+          using (SmtpClient client = new SmtpClient(session.Server))
+          {
+            client.DeliveryMethod = SmtpDeliveryMethod.Network;
+            client.Port = session.Port;
+
+            // The session's Credentials property always yields a value, so this branch is the one
+            // taken; default network credentials are themselves a NetworkCredential.
+            if (session.Credentials != null)
+            {
+              client.Credentials = (session.Credentials as NetworkCredential);
+            }
+            else
+            {
+              client.UseDefaultCredentials = true;
+            }
+
+            // SmtpException on delivery failure is not caught here and reaches the caller.
+            client.Send(message);
           }
         }
-
-        SmtpClient client = new SmtpClient(session.Server);
-
-        client.DeliveryMethod = SmtpDeliveryMethod.Network;
-        client.Port = session.Port;
-
-        // The session's Credentials property always yields a value, so this branch is the one
-        // taken; default network credentials are themselves a NetworkCredential.
-        if (session.Credentials != null)
-        {
-          client.Credentials = (session.Credentials as NetworkCredential);
-        }
-        else
-        {
-          client.UseDefaultCredentials = true;
-        }
-
-        // SmtpException on delivery failure is not caught here and reaches the caller.
-        client.Send(message);
       }
 
       return;

@@ -165,7 +165,8 @@ namespace CalveNex.Tools.Transport.SMTP
     }
 
     /// <summary>
-    /// The same Attachment instances are added to the sent MailMessage, so they are shared with it.
+    /// The same Attachment instances are added to the sent MailMessage, so they are shared with it
+    /// and disposed with it after sending.
     /// </summary>
     public List<Attachment> Attachments
     {
