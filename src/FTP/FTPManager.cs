@@ -71,8 +71,7 @@ namespace CalveNex.Tools.Transport.FTP
           ftpRequest.KeepAlive = session.KeepAlive;
           ftpRequest.Proxy = session.Proxy;
 
-          // "LIST" is the same command as WebRequestMethods.Ftp.ListDirectoryDetails.
-          ftpRequest.Method = "LIST";
+          ftpRequest.Method = WebRequestMethods.Ftp.ListDirectoryDetails;
 
           using (FtpWebResponse ftpResponse = (FtpWebResponse)ftpRequest.GetResponse())
           {
