@@ -60,7 +60,7 @@ namespace CalveNex.Tools.Transport.FTP
 
       if (session != null && session.TransferFilenames != null)
       {
-        this.mRequest = (FtpWebRequest)WebRequest.Create(new Uri(@"ftp://" + session.Server + session.ServerPath));
+        this.mRequest = WebRequest.Create(new Uri(@"ftp://" + session.Server + session.ServerPath));
 
         FtpWebRequest ftpRequest = (this.mRequest as FtpWebRequest);
 
@@ -107,7 +107,7 @@ namespace CalveNex.Tools.Transport.FTP
 
       if (session != null && session.TransferFilenames != null)
       {
-        this.mRequest = (FtpWebRequest)WebRequest.Create(new Uri(@"ftp://" + session.Server + session.ServerPath));
+        this.mRequest = WebRequest.Create(new Uri(@"ftp://" + session.Server + session.ServerPath));
 
         FtpWebRequest ftpRequest = (this.mRequest as FtpWebRequest);
 
@@ -166,7 +166,7 @@ namespace CalveNex.Tools.Transport.FTP
 
       if (session != null && session.TransferFilenames != null)
       {
-        this.mRequest = (FtpWebRequest)WebRequest.Create(new Uri(@"ftp://" + session.Server + session.ServerPath + @"/" + Path.GetFileName(fileName)));
+        this.mRequest = WebRequest.Create(new Uri(@"ftp://" + session.Server + session.ServerPath + @"/" + Path.GetFileName(fileName)));
 
         FtpWebRequest ftpRequest = (this.mRequest as FtpWebRequest);
 
@@ -295,7 +295,7 @@ namespace CalveNex.Tools.Transport.FTP
 
           if (upload)
           {
-            this.mRequest = (FtpWebRequest)WebRequest.Create(new Uri(@"ftp://" + session.Server + session.ServerPath + @"/" + Path.GetFileName(fileToTransfer)));
+            this.mRequest = WebRequest.Create(new Uri(@"ftp://" + session.Server + session.ServerPath + @"/" + Path.GetFileName(fileToTransfer)));
 
             FtpWebRequest ftpRequest = (this.mRequest as FtpWebRequest);
 
@@ -361,7 +361,7 @@ namespace CalveNex.Tools.Transport.FTP
       {
         foreach (String fileToTransfer in session.TransferFilenames)
         {
-          this.mRequest = (FtpWebRequest)WebRequest.Create(new Uri(@"ftp://" + session.Server + session.ServerPath + @"/" + Path.GetFileName(fileToTransfer)));
+          this.mRequest = WebRequest.Create(new Uri(@"ftp://" + session.Server + session.ServerPath + @"/" + Path.GetFileName(fileToTransfer)));
 
           FtpWebRequest ftpRequest = (this.mRequest as FtpWebRequest);
 
