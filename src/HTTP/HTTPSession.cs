@@ -13,10 +13,9 @@ namespace CalveNex.Tools.Transport.HTTP
     #region Private Fields
     
     /// <summary>
-    /// A new WebMethods is the enum's zero value, OPTIONS, so a session built without a method
-    /// sends OPTIONS.
+    /// A session built without a method sends OPTIONS.
     /// </summary>
-    private WebMethods mMethod = new WebMethods();
+    private WebMethods mMethod = WebMethods.OPTIONS;
     private String mUserAgent = String.Empty;
     /// <summary>
     /// 100000 ms is 100 seconds.
